@@ -1,0 +1,71 @@
+using System;
+using System.Threading;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Security;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.Serialization;
+
+namespace ModuleRuntime {
+  internal class ModuleUninitializer : System.Collections.Stack {
+    static object lockobj = new object();
+    static internal  ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+  
+    [SecuritySafeCritical]
+    internal void AddHandler(EventHandler handler) {
+      bool lockTaken = false;
+      RuntimeHelpers.PrepareConstrainedRegions();
+      try {
+        Monitor.Enter(lockobj, ref lockTaken);
+        System.Runtime.CompilerServices.RuntimeHelpers.PrepareDelegate(handler);
+        Push(handler);
+      } finally {
+        if (lockTaken)
+          Monitor.Exit(lockobj);
+      }
+    }
+    
+    [SecuritySafeCritical]
+    private ModuleUninitializer() {
+      EventHandler handler = new EventHandler(SingletonDomainUnload);
+
+      AppDomain.CurrentDomain.DomainUnload += 
+        handler;
+  
+      AppDomain.CurrentDomain.ProcessExit += 
+        handler;
+      
+    }
+  
+    [PrePrepareMethod]
+    [SecurityCritical]
+    private void SingletonDomainUnload(Object source, EventArgs arguments) {
+      bool lockTaken = false;
+      RuntimeHelpers.PrepareConstrainedRegions();
+      try {
+        Monitor.Enter(lockobj, ref lockTaken);
+  
+        foreach(EventHandler o in this) {
+    
+          o(
+          source, 
+          arguments
+          );
+        }
+  
+      } finally {
+        if (lockTaken)
+          Monitor.Exit(lockobj);
+      }
+    }
+  }
+  
+  
+  [System.Serializable]
+  internal class OpenMPWithMultipleAppdomainsException : System.Exception {
+    protected OpenMPWithMultipleAppdomainsException(SerializationInfo info, StreamingContext context) : base(info, context) {
+
+    }
+    public OpenMPWithMultipleAppdomainsException() {}
+  }
+}
