@@ -33,9 +33,11 @@ namespace HybridCrypt {
             MemoryStream blobPrivateKey = new MemoryStream();
             Console.WriteLine("generateRsaKeysAndStoreAsBLOB: " + EECCrypto_1.generateRsaKeysAndStoreAsBLOB(blobPublicKey, blobPrivateKey, EECCrypto_1.RsaKeySize.rsa2048));
 
-            // encrypt the file with each public key (the library closes both streams)
-            Console.WriteLine("encrytHybridRsaAes (XML): " + EECCrypto_1.encrytHybridRsaAes(File.OpenRead(file), File.Create(file + ".xml.enc"), xmlPublicKeyString, FILE_VERSION, KEY_VERSION));
-            Console.WriteLine("encrytHybridRsaAes (BLOB): " + EECCrypto_1.encrytHybridRsaAes(File.OpenRead(file), File.Create(file + ".blob.enc"), blobPublicKey.ToArray(), FILE_VERSION, KEY_VERSION));
+            // encrypt the file with each public key (the library closes only the output stream)
+            using (FileStream xmlInput = File.OpenRead(file))
+                Console.WriteLine("encrytHybridRsaAes (XML): " + EECCrypto_1.encrytHybridRsaAes(xmlInput, File.Create(file + ".xml.enc"), xmlPublicKeyString, FILE_VERSION, KEY_VERSION));
+            using (FileStream blobInput = File.OpenRead(file))
+                Console.WriteLine("encrytHybridRsaAes (BLOB): " + EECCrypto_1.encrytHybridRsaAes(blobInput, File.Create(file + ".blob.enc"), blobPublicKey.ToArray(), FILE_VERSION, KEY_VERSION));
 
             // decrypt each file with the matching private key (the library closes only the input stream)
             using (FileStream xmlPlain = File.Create(file + ".xml.dec"))

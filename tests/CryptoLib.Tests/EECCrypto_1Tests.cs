@@ -94,6 +94,8 @@ namespace EE_CryptoLib.Tests {
             Assert.Throws<ArgumentNullException>(() => encrytHybridRsaAes(null, new MemoryStream(), keys.publicKey, FILE_VERSION, KEY_VERSION));
             Assert.Throws<ArgumentException>(() => decrytHybridRsaAes(new MemoryStream(), new MemoryStream(), "", FILE_VERSION, KEY_VERSION));
             Assert.Throws<ArgumentException>(() => encrytHybridRsaAes(new MemoryStream(plainData()), new MemoryStream(new byte[16], false), keys.publicKey, FILE_VERSION, KEY_VERSION));
+            Assert.Throws<ArgumentException>(() => generateRsaKeysAndStoreAsXML(new MemoryStream(), new MemoryStream(), RsaKeySize.rsa512));
+            Assert.Throws<ArgumentException>(() => generateRsaKeysAndStoreAsBLOB(new MemoryStream(), new MemoryStream(), RsaKeySize.rsa512));
         }
 
     }

@@ -474,6 +474,9 @@ namespace EE_CryptoLib {
             if (!outputStreamPrivateKey.CanWrite)
                 throw new ArgumentException("cant write to outputStreamPrivateKey");
 
+            if (rsaKeySize < RsaKeySize.rsa1024)
+                throw new ArgumentException("rsaKeySize must be at least rsa1024");
+
             // create RSA crypto service provider
             RSACryptoServiceProvider rsaCryptoServiceProvider = null;
 
@@ -534,6 +537,9 @@ namespace EE_CryptoLib {
 
             if (!outputStreamPrivateKey.CanWrite)
                 throw new ArgumentException("cant write to outputStreamPrivateKey");
+
+            if (rsaKeySize < RsaKeySize.rsa1024)
+                throw new ArgumentException("rsaKeySize must be at least rsa1024");
 
             // create RSA crypto service provider
             RSACryptoServiceProvider rsaCryptoServiceProvider = null;
