@@ -575,7 +575,7 @@ namespace EE_CryptoLib {
             
         }
 
-        private static System.Text.Encoding ENCODING_UTF8 = System.Text.Encoding.UTF8;
+        private static Encoding ENCODING_UTF8 = Encoding.UTF8;
 
 
         /// <summary>

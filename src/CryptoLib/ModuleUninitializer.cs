@@ -17,7 +17,7 @@ namespace ModuleRuntime {
       RuntimeHelpers.PrepareConstrainedRegions();
       try {
         Monitor.Enter(lockobj, ref lockTaken);
-        System.Runtime.CompilerServices.RuntimeHelpers.PrepareDelegate(handler);
+        RuntimeHelpers.PrepareDelegate(handler);
         Push(handler);
       } finally {
         if (lockTaken)
