@@ -45,9 +45,9 @@ namespace ModuleRuntime {
       try {
         Monitor.Enter(lockobj, ref lockTaken);
   
-        foreach(EventHandler o in this) {
+        foreach(EventHandler handler in this) {
     
-          o(
+          handler(
           source, 
           arguments
           );
