@@ -61,8 +61,8 @@ namespace ModuleRuntime {
   }
   
   
-  [System.Serializable]
-  internal class OpenMPWithMultipleAppdomainsException : System.Exception {
+  [Serializable]
+  internal class OpenMPWithMultipleAppdomainsException : Exception {
     protected OpenMPWithMultipleAppdomainsException(SerializationInfo info, StreamingContext context) : base(info, context) {
 
     }
